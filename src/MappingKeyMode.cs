@@ -1,0 +1,4 @@
+public enum MappingKeyMode
+{
+  Title, Model, Type, Registration
+}
