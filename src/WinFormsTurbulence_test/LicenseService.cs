@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Metrics;
 using System.Management;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -99,7 +98,8 @@ namespace WinFormsTurbulence_test
             var payload = new PersistedLicense { Key = licenseKey, UserId = userId };
             var json = JsonSerializer.Serialize(payload, JsonOpts);
             // Overwrites any existing license file.
-            await System.IO.File.WriteAllTextAsync(AppDataService.LicenseFilePath, json, Encoding.UTF8);
+            using var writer = new System.IO.StreamWriter(AppDataService.LicenseFilePath, false, Encoding.UTF8);
+            await writer.WriteAsync(json);
         }
 
         public static (string key, string UserId)? LoadStoredLicense()

@@ -73,7 +73,8 @@ namespace WinFormsTurbulence_test.Services
 
                 using var client = new HttpClient();
                 var bytes = await client.GetByteArrayAsync(installerUrl);
-                await File.WriteAllBytesAsync(localInstallerPath, bytes);
+                using (var stream = new FileStream(localInstallerPath, FileMode.Create, FileAccess.Write))
+                    await stream.WriteAsync(bytes, 0, bytes.Length);
 
                 Process.Start(new ProcessStartInfo
                 {
