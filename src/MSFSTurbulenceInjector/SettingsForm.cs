@@ -1,4 +1,3 @@
-using MSFSTurbulenceInjector.Pages;
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -125,7 +124,7 @@ namespace MSFSTurbulenceInjector
 
             // Save current active settings to aircraft profile and map it
             string id = SettingsService.SaveActiveSettingsToAircraft(
-                instanceId, atcId, atcModel, variation, mapAircraft: true);
+                instanceId, atcId, atcModel, variation, switchActive: true);
 
             MessageBox.Show($"Saved current sliders into profile '{id}' and mapped to \"{instanceId}\".",
                             "Aircraft Mapping Saved", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -144,6 +144,21 @@ namespace WinFormsTurbulence_test
             return combined.ToUpperInvariant();
         }
 
+        private static string GetCpuId()
+        {
+            using var search = new ManagementObjectSearcher(
+                "SELECT ProcessorId FROM Win32_Processor"
+            );
+
+            // Only the first processor is used; with none found the result is "UNKNOWN".
+            foreach (ManagementObject cpu in search.Get())
+            {
+                return cpu["ProcessorId"]?.ToString() ?? "UNKNOWN";
+            }
+
+            return "UNKNOWN";
+        }
+
         private static string GetPrimaryDiskSerial()
         {
             // Reads the volume serial of drive C:, which is set when that volume is formatted, not

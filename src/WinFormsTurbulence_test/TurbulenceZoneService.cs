@@ -128,13 +128,13 @@ namespace WinFormsTurbulence_test
                 var loCount = tmp.Count(z => z.Hazard.Equals("TURB-LO", StringComparison.OrdinalIgnoreCase));
                 var sgCount = hiCount + loCount;
 
-                Service.LogService.Log($"[TurbulenceZoneService] Loaded {tmp.Count} turbulence zones (including LLWS)."); 
+                LoggingService.DebugAddLog($"[TurbulenceZoneService] Loaded {tmp.Count} turbulence zones (including LLWS)."); 
                 OnZoneUpdateStatus?.Invoke($"Turbulence AIRMET Zones: {sgCount}");
                 OnLLWSZoneUpdateStatus?.Invoke($"LLWS Zones: {lowCount}");
             }
             catch (Exception ex)
             {
-                Service.LogService.Log($"[Zone Error] Failed: {ex.Message}");
+                LoggingService.DebugAddLog($"[Zone Error] Failed: {ex.Message}");
             }
         }
 
@@ -223,13 +223,13 @@ namespace WinFormsTurbulence_test
                 _lastUpdated = DateTime.UtcNow; // Use the same last updated for whether zones expire or not. It involves both SIGMETS and AIRMETS.
 
                     
-                Service.LogService.Log($"[TurbulenceZoneService] Loaded {proposedZones.Count} international SIGMET zones.");
+                LoggingService.DebugAddLog($"[TurbulenceZoneService] Loaded {proposedZones.Count} international SIGMET zones.");
                 OnIntZoneUpdateStatus?.Invoke($"International Turbulence Zones: {proposedZones.Count}");
 
             }
             catch (Exception ex)
             {
-                Service.LogService.Log($"[Zone Error] International zones failed: {ex.Message}");
+                LoggingService.DebugAddLog($"[Zone Error] International zones failed: {ex.Message}");
             }
         }
 
@@ -329,16 +329,16 @@ namespace WinFormsTurbulence_test
 
                 _zones.AddRange(proposedZones);
                 _lastUpdated = DateTime.UtcNow;
-                Service.LogService.Log($"[TurbulenceZoneService] Loaded {proposedZones.Count} US turbulence SIGMET zones.");
+                LoggingService.DebugAddLog($"[TurbulenceZoneService] Loaded {proposedZones.Count} US turbulence SIGMET zones.");
                 OnSIGZoneUpdateStatus?.Invoke($"US Turb SIGMET Zones: {proposedZones.Count}");
             }
             catch (JsonException jsonEx)
             {
-                Service.LogService.Log($"[Zone Error] Failed to parse US SIGMET turbulence - logging guessed values: {jsonEx.Message}");
+                LoggingService.DebugAddLog($"[Zone Error] Failed to parse US SIGMET turbulence - logging guessed values: {jsonEx.Message}");
             }
             catch (Exception ex)
             {
-                Service.LogService.Log($"[Zone Error] US SIGMET turbulence failed: {ex.Message}");
+                LoggingService.DebugAddLog($"[Zone Error] US SIGMET turbulence failed: {ex.Message}");
             }
         }
         /// <summary>
