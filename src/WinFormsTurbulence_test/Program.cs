@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace WinFormsTurbulence_test
@@ -15,7 +16,6 @@ namespace WinFormsTurbulence_test
         static void Main()
         {
 
-            Application.SetHighDpiMode(HighDpiMode.PerMonitorV2); // place before Initialize
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
@@ -39,12 +39,39 @@ namespace WinFormsTurbulence_test
             // window is created.
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
 
-            ApplicationConfiguration.Initialize();
+            if (!IsLicenseConfirmed())
+                return;
             Application.Run(new Form1());
             // Keeps the mutex referenced until the main form closes, so the single-instance lock
             // lasts as long as the app.
             GC.KeepAlive(mutex);
         }
+
+        /// <summary>
+        /// Only the licence server's confirmation of the stored licence, or an activation in the
+        /// prompt, lets the main window open.
+        /// </summary>
+        private static bool IsLicenseConfirmed()
+        {
+            var stored = LicenseService.LoadStoredLicense();
+            if (stored != null)
+            {
+                var (key, userId) = stored.Value;
+                try
+                {
+                    if (Task.Run(() => LicenseService.ActivateAsync(key, userId)).GetAwaiter().GetResult())
+                        return true;
+                }
+                catch (Exception)
+                {
+                    // The server could not be reached: the prompt decides.
+                }
+            }
+
+            using var prompt = new LicensePromptForm();
+            return prompt.ShowDialog() == DialogResult.OK && !prompt.IsDeactivated;
+        }
+
         private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // ExceptionObject need not be an Exception, so ex can be null here.
