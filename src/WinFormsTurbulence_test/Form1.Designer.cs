@@ -38,6 +38,10 @@ namespace WinFormsTurbulence_test
             btnLicense = new Button();
             btnCheckUpdates = new Button();
             zoneTimer = new System.Windows.Forms.Timer(components);
+            lblConnection = new Label();
+            lblAircraft = new Label();
+            lblTurbulence = new Label();
+            simTimer = new System.Windows.Forms.Timer(components);
             SuspendLayout();
             // 
             // lblProfile
@@ -120,11 +124,46 @@ namespace WinFormsTurbulence_test
             zoneTimer.Interval = 60000;
             zoneTimer.Tick += zoneTimer_Tick;
             // 
+            // lblConnection
+            // 
+            lblConnection.AutoSize = true;
+            lblConnection.Location = new Point(34, 215);
+            lblConnection.Name = "lblConnection";
+            lblConnection.Size = new Size(200, 20);
+            lblConnection.TabIndex = 8;
+            lblConnection.Text = "SimConnect: not connected";
+            // 
+            // lblAircraft
+            // 
+            lblAircraft.AutoSize = true;
+            lblAircraft.Location = new Point(34, 240);
+            lblAircraft.Name = "lblAircraft";
+            lblAircraft.Size = new Size(62, 20);
+            lblAircraft.TabIndex = 9;
+            lblAircraft.Text = "Aircraft:";
+            // 
+            // lblTurbulence
+            // 
+            lblTurbulence.AutoSize = true;
+            lblTurbulence.Location = new Point(34, 265);
+            lblTurbulence.Name = "lblTurbulence";
+            lblTurbulence.Size = new Size(64, 20);
+            lblTurbulence.TabIndex = 10;
+            lblTurbulence.Text = "In zone:";
+            // 
+            // simTimer
+            // 
+            simTimer.Interval = 1000;
+            simTimer.Tick += simTimer_Tick;
+            // 
             // Form1
             // 
             AutoScaleDimensions = new SizeF(8F, 20F);
             AutoScaleMode = AutoScaleMode.Font;
-            ClientSize = new Size(520, 220);
+            ClientSize = new Size(520, 300);
+            Controls.Add(lblTurbulence);
+            Controls.Add(lblAircraft);
+            Controls.Add(lblConnection);
             Controls.Add(btnCheckUpdates);
             Controls.Add(btnLicense);
             Controls.Add(btnSettings);
@@ -151,5 +190,9 @@ namespace WinFormsTurbulence_test
         private Button btnLicense;
         private Button btnCheckUpdates;
         private System.Windows.Forms.Timer zoneTimer;
+        private Label lblConnection;
+        private Label lblAircraft;
+        private Label lblTurbulence;
+        private System.Windows.Forms.Timer simTimer;
     }
 }
