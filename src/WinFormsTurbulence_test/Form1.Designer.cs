@@ -91,6 +91,7 @@ namespace WinFormsTurbulence_test
             // 
             // btnSettings
             // 
+            btnSettings.AutoSize = true;
             btnSettings.Location = new Point(34, 170);
             btnSettings.Name = "btnSettings";
             btnSettings.Size = new Size(129, 29);
@@ -101,6 +102,7 @@ namespace WinFormsTurbulence_test
             // 
             // btnLicense
             // 
+            btnLicense.AutoSize = true;
             btnLicense.Location = new Point(179, 170);
             btnLicense.Name = "btnLicense";
             btnLicense.Size = new Size(129, 29);
@@ -111,6 +113,7 @@ namespace WinFormsTurbulence_test
             // 
             // btnCheckUpdates
             // 
+            btnCheckUpdates.AutoSize = true;
             btnCheckUpdates.Location = new Point(324, 170);
             btnCheckUpdates.Name = "btnCheckUpdates";
             btnCheckUpdates.Size = new Size(160, 29);
