@@ -12,7 +12,7 @@ namespace WinFormsTurbulence_test
 {
     public static partial class LicenseService
     {
-        private static readonly string BaseApiUrl = "https://api.licensing.example/api";
+        private static readonly string BaseApiUrl = Environment.GetEnvironmentVariable("TURBULENCE_LICENSE_URL") ?? "https://api.licensing.example/api";
         private static string ActivateUrl => $"{BaseApiUrl}/activate";
         private static string DeactivateUrl => $"{BaseApiUrl}/deactivate";
         private static readonly HttpClient Client = new HttpClient

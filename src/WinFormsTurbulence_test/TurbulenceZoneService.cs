@@ -16,6 +16,8 @@ namespace WinFormsTurbulence_test
         public Action<string>? OnSIGZoneUpdateStatus;
         public Action<string>? OnLLWSZoneUpdateStatus;
 
+        private static readonly string WeatherBaseUrl = Environment.GetEnvironmentVariable("TURBULENCE_WEATHER_URL") ?? "https://aviationweather.gov";
+
         private readonly HttpClient _httpClient = new();
         private readonly string _sigmetUrl = "https://aviationweather.gov/api/data/gairmet?type=tango&format=json&hazard=turb-hi";
         private List<TurbulenceZone> _zones = new();
@@ -28,7 +30,7 @@ namespace WinFormsTurbulence_test
         {
             try
             {
-                var url = "https://aviationweather.gov/api/data/gairmet?type=tango&format=json";
+                var url = $"{WeatherBaseUrl}/api/data/gairmet?type=tango&format=json";
                 var json = await _httpClient.GetStringAsync(url);
 
                 var doc = JsonDocument.Parse(json);
@@ -142,7 +144,7 @@ namespace WinFormsTurbulence_test
         {
             try
             {
-                var isigmetUrl = $"https://aviationweather.gov/api/data/isigmet?format=json&hazard=turb";
+                var isigmetUrl = $"{WeatherBaseUrl}/api/data/isigmet?format=json&hazard=turb";
                 string json = await _httpClient.GetStringAsync(isigmetUrl);
 
                 var doc = JsonDocument.Parse(json);
@@ -237,7 +239,7 @@ namespace WinFormsTurbulence_test
         {
             try
             {
-                var airsigmentUrl = $"https://aviationweather.gov/api/data/airsigmet?format=json&hazard=turb"; // https://aviationweather.gov/data/api/#/isigmet
+                var airsigmentUrl = $"{WeatherBaseUrl}/api/data/airsigmet?format=json&hazard=turb"; // https://aviationweather.gov/data/api/#/isigmet
                 string json = await _httpClient.GetStringAsync(airsigmentUrl);
 
                 if (string.IsNullOrWhiteSpace(json) || json.Trim() == "[]")

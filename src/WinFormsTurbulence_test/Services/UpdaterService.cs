@@ -10,8 +10,9 @@ namespace WinFormsTurbulence_test.Services
 {
     public static class UpdaterService
     {
-        private static readonly string versionUrl = "https://updates.example/files/version.txt";
-        private static readonly string installerUrl = "https://updates.example/files/MSFSTurbALPHA.exe";
+        private static readonly string updatesBaseUrl = Environment.GetEnvironmentVariable("TURBULENCE_UPDATES_URL") ?? "https://updates.example/files";
+        private static readonly string versionUrl = $"{updatesBaseUrl}/version.txt";
+        private static readonly string installerUrl = $"{updatesBaseUrl}/MSFSTurbALPHA.exe";
         private static readonly string localInstallerPath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
             "NORTENEXAcars",
