@@ -3,6 +3,7 @@ using System.Linq;
 using WinFormsTurbulence_test;
 using Xunit;
 
+[Collection("Program")]
 public class LicenseAndLogTests : TestBase
 {
     [Fact]
@@ -35,5 +36,8 @@ public class LicenseAndLogTests : TestBase
         Assert.Contains("Source: UnitTest", crashLog);
         Assert.Contains("boom in test", crashLog);
         Assert.Contains("entry 104.", crashLog);
+
+        var sent = Directory.GetFiles(Path.Combine(ServerData, "crash-reports")).Select(File.ReadAllText).Single();
+        Assert.Contains("boom in test", sent);
     }
 }

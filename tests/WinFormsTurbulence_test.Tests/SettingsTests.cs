@@ -1,8 +1,10 @@
 using System.IO;
+using System.Linq;
 using MSFSTurbulenceInjector;
 using WinFormsTurbulence_test;
 using Xunit;
 
+[Collection("Program")]
 public class SettingsTests : TestBase
 {
     private static string SettingsFile => AppDataService.SettingsFilePath;
@@ -11,12 +13,12 @@ public class SettingsTests : TestBase
     public void Slider_SavesActiveProfile_ButStaysInMemoryInLiveMode()
     {
         LoadSettings();
-        RunOnUiThread(() =>
+        WriteSampleFeeds();
+        File.Delete(AircraftFile);
+        WithMainWindow(main =>
         {
-            using var owner = new Form1();
-            var form = new SettingsForm();
-            form.Show(owner);
-            Application.DoEvents();
+            ((Button)main.Controls["btnSettings"]).PerformClick();
+            var form = main.OwnedForms.OfType<SettingsForm>().Single();
 
             ((TrackBar)form.Controls["tbCloudMasterIntensity"]).Value = 70;
             Assert.Equal(70, SettingsService.Current.CloudMasterIntensityPercent);
