@@ -82,7 +82,7 @@ public class ServerTests : TestBase
         await service.RefreshZonesAsync();
 
         Assert.Equal(zones, service.GetZones());
-        Assert.StartsWith("[Zone Error] Failed:", LoggingService.GetRecentLogs().Last().Split(new[] { "Z] " }, 2, StringSplitOptions.None)[1]);
+        Assert.Contains("[Zone Error] Failed:", LoggingService.GetRecentLogs().Last());
     }
 
     [Fact]

@@ -44,7 +44,12 @@ public abstract class TestBase
 
     public sealed class ServerStop : IDisposable
     {
-        public void Dispose() => StopServer();
+        public void Dispose()
+        {
+            StopServer();
+            try { Directory.Delete(TempRoot, true); }
+            catch (IOException) { }
+        }
     }
 
     protected static string LogDir => Path.Combine(TempRoot, "config", "MSFSTurbulenceInjector", "Logs");
