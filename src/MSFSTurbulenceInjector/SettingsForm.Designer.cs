@@ -161,6 +161,7 @@ namespace MSFSTurbulenceInjector
             // 
             // btnSaveThisAircraft
             // 
+            btnSaveThisAircraft.AutoSize = true;
             btnSaveThisAircraft.Location = new Point(195, 241);
             btnSaveThisAircraft.Name = "btnSaveThisAircraft";
             btnSaveThisAircraft.Size = new Size(217, 29);
@@ -171,6 +172,7 @@ namespace MSFSTurbulenceInjector
             // 
             // btnSaveAsDefault
             // 
+            btnSaveAsDefault.AutoSize = true;
             btnSaveAsDefault.Location = new Point(34, 241);
             btnSaveAsDefault.Name = "btnSaveAsDefault";
             btnSaveAsDefault.Size = new Size(129, 29);

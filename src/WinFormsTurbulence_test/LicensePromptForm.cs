@@ -199,6 +199,7 @@ namespace WinFormsTurbulence_test
             textBoxLicenseKey.TabIndex = 0;
 
             // btnActivate
+            btnActivate.AutoSize = true;
             btnActivate.Location = new Point(144, 133);
             btnActivate.Margin = new Padding(2);
             btnActivate.Name = "btnActivate";
@@ -218,6 +219,7 @@ namespace WinFormsTurbulence_test
             label1.Text = "License Key";
 
             // btnDeactivate
+            btnDeactivate.AutoSize = true;
             btnDeactivate.Location = new Point(305, 133);
             btnDeactivate.Margin = new Padding(2);
             btnDeactivate.Name = "btnDeactivate";
