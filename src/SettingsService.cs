@@ -42,7 +42,7 @@ public static class SettingsService
 
     /// <summary>
     /// A missing file keeps the in-memory Config, and an unreadable or invalid file is replaced by
-    /// fresh defaults that are not saved here.
+    /// fresh defaults that are not saved here, after it is logged and copied to settings.json.bad.
     /// </summary>
     public static void Load()
     {
@@ -57,8 +57,13 @@ public static class SettingsService
                 // A JSON null literal deserializes to null, hence the fallback.
                 Config = JsonSerializer.Deserialize<TurbulenceConfig>(json, opts) ?? new TurbulenceConfig();
             }
-            catch
+            catch (Exception ex)
             {
+                // Kept as settings.json.bad, because the next Save replaces settings.json. A file that
+                // cannot be read may not copy either, and then Load goes on with the defaults alone.
+                LoggingService.DebugAddLog($"[Settings] settings.json could not be read, kept as settings.json.bad: {ex.Message}");
+                try { File.Copy(AppDataService.SettingsFilePath, AppDataService.SettingsFilePath + ".bad", true); }
+                catch (Exception) { }
                 Config = new TurbulenceConfig();
             }
         }

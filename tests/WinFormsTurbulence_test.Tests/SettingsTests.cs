@@ -75,6 +75,12 @@ public class SettingsTests : TestBase
         Assert.Equal(new[] { "Default" }, SettingsService.Config.Profiles.Keys);
         Assert.Equal("not json", File.ReadAllText(SettingsFile));
 
+        // A malformed value gives defaults too, and the unreadable file survives the next save.
+        const string Malformed = "{\"Profiles\":{\"Heavy\":{\"CloudMasterIntensityPercent\":\"high\"}}}";
+        LoadSettings(Malformed);
+        SettingsService.Update(s => s.CatMasterIntensityPercent = 30);
+        Assert.Equal(Malformed, File.ReadAllText(SettingsFile + ".bad"));
+
         // A file without Default gets one, saved at once.
         LoadSettings("{\"ActiveProfile\":\"Heavy\",\"Profiles\":{\"Heavy\":{\"CloudMasterIntensityPercent\":10}}}");
         Assert.Equal(10, SettingsService.Current.CloudMasterIntensityPercent);
