@@ -21,6 +21,9 @@ namespace WinFormsTurbulence_test
         private readonly HttpClient _httpClient = new();
         private readonly string _sigmetUrl = "https://aviationweather.gov/api/data/gairmet?type=tango&format=json&hazard=turb-hi";
         private List<TurbulenceZone> _zones = new();
+        // The zones each SIGMET refresh last added, replaced by its next refresh.
+        private List<TurbulenceZone> _intZones = new();
+        private List<TurbulenceZone> _usSigmetZones = new();
         private DateTime _lastUpdated = DateTime.MinValue;
 
         /// <summary>
@@ -33,7 +36,7 @@ namespace WinFormsTurbulence_test
                 var url = $"{WeatherBaseUrl}/api/data/gairmet?type=tango&format=json";
                 var json = await _httpClient.GetStringAsync(url);
 
-                var doc = JsonDocument.Parse(json);
+                using var doc = JsonDocument.Parse(json);
                 var tmp = new List<TurbulenceZone>();
 
                 foreach (var item in doc.RootElement.EnumerateArray())
@@ -147,7 +150,7 @@ namespace WinFormsTurbulence_test
                 var isigmetUrl = $"{WeatherBaseUrl}/api/data/isigmet?format=json&hazard=turb";
                 string json = await _httpClient.GetStringAsync(isigmetUrl);
 
-                var doc = JsonDocument.Parse(json);
+                using var doc = JsonDocument.Parse(json);
 
                 // Temporary list to build proposed zones
                 var proposedZones = new List<TurbulenceZone>();
@@ -220,7 +223,9 @@ namespace WinFormsTurbulence_test
                     }
                 }
 
-                // Add to the existing zones.
+                // Add to the existing zones, in place of those this refresh added before.
+                _zones.RemoveAll(_intZones.Contains);
+                _intZones = proposedZones;
                 _zones.AddRange(proposedZones);
                 _lastUpdated = DateTime.UtcNow; // Use the same last updated for whether zones expire or not. It involves both SIGMETS and AIRMETS.
 
@@ -252,7 +257,7 @@ namespace WinFormsTurbulence_test
                 
 
 
-                var doc = JsonDocument.Parse(json);
+                using var doc = JsonDocument.Parse(json);
 
                 var proposedZones = new List<TurbulenceZone>();
 
@@ -329,6 +334,8 @@ namespace WinFormsTurbulence_test
                     }
                 }
 
+                _zones.RemoveAll(_usSigmetZones.Contains);
+                _usSigmetZones = proposedZones;
                 _zones.AddRange(proposedZones);
                 _lastUpdated = DateTime.UtcNow;
                 LoggingService.DebugAddLog($"[TurbulenceZoneService] Loaded {proposedZones.Count} US turbulence SIGMET zones.");
