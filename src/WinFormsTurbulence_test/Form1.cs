@@ -82,7 +82,7 @@ namespace WinFormsTurbulence_test
         {
             await _zoneService.RefreshZonesAsync();
             await _zoneService.RefreshInternationalZonesAsync();
-            await _zoneService.RefreshUSSigmentZonesAsync();
+            await _zoneService.RefreshUSSigmetZonesAsync();
         }
 
         private async void zoneTimer_Tick(object sender, EventArgs e)

@@ -240,12 +240,12 @@ namespace WinFormsTurbulence_test
             }
         }
 
-        public async Task RefreshUSSigmentZonesAsync()
+        public async Task RefreshUSSigmetZonesAsync()
         {
             try
             {
-                var airsigmentUrl = $"{WeatherBaseUrl}/api/data/airsigmet?format=json&hazard=turb"; // https://aviationweather.gov/data/api/#/isigmet
-                string json = await _httpClient.GetStringAsync(airsigmentUrl);
+                var airSigmetUrl = $"{WeatherBaseUrl}/api/data/airsigmet?format=json&hazard=turb"; // https://aviationweather.gov/data/api/#/isigmet
+                string json = await _httpClient.GetStringAsync(airSigmetUrl);
 
                 if (string.IsNullOrWhiteSpace(json) || json.Trim() == "[]")
                 {

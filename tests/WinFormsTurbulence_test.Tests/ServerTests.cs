@@ -58,14 +58,14 @@ public class ServerTests : TestBase
         service.OnSIGZoneUpdateStatus = s => us = s;
 
         await service.RefreshInternationalZonesAsync();
-        await service.RefreshUSSigmentZonesAsync();
+        await service.RefreshUSSigmetZonesAsync();
 
         Assert.Equal(new[] { "SEV 300-400 RAW INT", "MOD 0-600 ", "SEV 280-410 RAW US", "MOD 0-600 " },
             service.GetZones().Select(z => $"{z.Severity} {z.MinFlightLevel}-{z.MaxFlightLevel} {z.RawSigmet}"));
         Assert.Equal("US Turb SIGMET Zones: 2", us);
 
         WriteServerFile("airsigmet.json", "[]");
-        await service.RefreshUSSigmentZonesAsync();
+        await service.RefreshUSSigmetZonesAsync();
         Assert.Equal("US Turb SIGMET Zones: 0", us);
         Assert.Equal(4, service.GetZones().Count);
     }
