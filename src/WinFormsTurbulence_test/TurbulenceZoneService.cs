@@ -19,7 +19,6 @@ namespace WinFormsTurbulence_test
         private static readonly string WeatherBaseUrl = Environment.GetEnvironmentVariable("TURBULENCE_WEATHER_URL") ?? "https://aviationweather.gov";
 
         private readonly HttpClient _httpClient = new();
-        private readonly string _sigmetUrl = "https://aviationweather.gov/api/data/gairmet?type=tango&format=json&hazard=turb-hi";
         private List<TurbulenceZone> _zones = new();
         // The zones each SIGMET refresh last added, replaced by its next refresh.
         private List<TurbulenceZone> _intZones = new();
