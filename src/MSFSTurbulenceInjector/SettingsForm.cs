@@ -120,13 +120,13 @@ namespace MSFSTurbulenceInjector
             }
 
             // Get latest identity from main form
-            var (instanceId, atcId, atcModel, variation) = owner.LatestIdentity;
+            var (title, model, type, tail) = owner.LatestIdentity;
 
             // Save current active settings to aircraft profile and map it
             string id = SettingsService.SaveActiveSettingsToAircraft(
-                instanceId, atcId, atcModel, variation, switchActive: true);
+                title, model, type, tail, switchActive: true);
 
-            MessageBox.Show($"Saved current sliders into profile '{id}' and mapped to \"{instanceId}\".",
+            MessageBox.Show($"Saved current sliders into profile '{id}' and mapped to \"{title}\".",
                             "Aircraft Mapping Saved", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
