@@ -68,14 +68,14 @@ public static class SettingsService
             }
         }
 
-        // 2. Guarantee a Default profile exists
+        // Guarantee a Default profile exists
         EnsureAndGetDefault();
 
-        // 3. Set default ActiveProfile to "Default" if missing (as a defensive fallback)
+        // Set default ActiveProfile to "Default" if missing (as a defensive fallback)
         if (string.IsNullOrEmpty(Config.ActiveProfile) || !Config.Profiles.ContainsKey(Config.ActiveProfile))
             Config.ActiveProfile = "Default";
 
-        // 4. Always use mapped profile for 'Current' after load
+        // Always use mapped profile for 'Current' after load
         _useLiveWorking = false;
 
         RaiseSettingsChanged();

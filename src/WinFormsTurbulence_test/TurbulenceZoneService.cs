@@ -315,7 +315,7 @@ namespace WinFormsTurbulence_test
                                 severity = severityValue == 5 ? "SEV" : "MOD";
                             }
 
-                            // Raw AIRSIGMET string (new parameter)
+                            // Raw AIRSIGMET string
                             if (item.TryGetProperty("rawAirSigmet", out var rawVal) && rawVal.ValueKind == JsonValueKind.String)
                                 rawSigmet = rawVal.GetString() ?? "";
 
