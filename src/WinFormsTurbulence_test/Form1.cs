@@ -76,7 +76,8 @@ namespace WinFormsTurbulence_test
         }
 
         /// <summary>
-        /// Only the first call replaces the zone list; the other two add to it.
+        /// Only the first call replaces the whole zone list; each of the other two replaces only the
+        /// zones it added before.
         /// </summary>
         private async Task LoadZonesAsync()
         {
